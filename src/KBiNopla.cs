@@ -155,20 +155,19 @@ namespace KBiNoplaBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] tmp;
-
-            if (!(Data is DBNull))
-            {
-                tmp = (Object[])Data;
-            }
-            else
-            {
-                // DBNull is sent as a one-element array holding an empty string, not as an empty
-                // array.
-                tmp = new object[] { "" };
-            }
+            object[] tmp = null;
             try
             {
+                if (!(Data is DBNull))
+                {
+                    tmp = (Object[])Data;
+                }
+                else
+                {
+                    // DBNull is sent as a one-element array holding an empty string, not as an empty
+                    // array.
+                    tmp = new object[] { "" };
+                }
                 object result = com.AS_DataRequest(ProviderName, tmp);
                 return result;
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.InteropServices;
 using Xunit;
 
@@ -30,6 +31,94 @@ namespace KBiNoplaBD.Tests
 
             Assert.Equal(0, client.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana" }, dataOut);
+        }
+
+        [Fact]
+        public void ProviderDataIsStoredAndReadBack()
+        {
+            KBiNopla client = server.Connect("ana");
+            int errorCount;
+            int recsOut;
+            object ownerData = "";
+
+            Assert.Equal(DBNull.Value, client.AS_ApplyUpdates("Clientes", new object[] { "ana", 7 }, 0, out errorCount, ref ownerData));
+            Assert.Equal(0, errorCount);
+
+            object parameters = 5;
+            object records = client.AS_GetRecords("Clientes", -1, out recsOut, 0, null, ref parameters, ref ownerData);
+            Assert.Equal(new object[] { new object[] { "ana", 7 } }, records);
+            Assert.Equal(1, recsOut);
+            Assert.Equal("", parameters);
+            Assert.True(ServerFixture.Received("AS_GetRecords \"Clientes\" -1 0 \"\" {5} \"\""));
+
+            parameters = DBNull.Value;
+            client.AS_GetRecords("Clientes", 0, out recsOut, 0, "x", ref parameters, ref ownerData);
+            Assert.Equal(0, recsOut);
+            Assert.True(ServerFixture.Received("AS_GetRecords \"Clientes\" 0 0 \"x\" {\"\"} \"\""));
+
+            Assert.Contains("Clientes", (string)client.AS_GetProviderNames());
+        }
+
+        [Fact]
+        public void ProviderRequestsReachTheServer()
+        {
+            KBiNopla client = server.Connect("ana");
+            object ownerData = "dueno";
+            object parameters = "p1";
+
+            Assert.Equal(new object[] { 1, "a" }, client.AS_DataRequest("Pedidos", new object[] { 1, "a" }));
+            Assert.Equal(new object[] { "" }, client.AS_DataRequest("Pedidos", DBNull.Value));
+            COMException cast = Assert.Throws<COMException>(() => client.AS_DataRequest("Pedidos", 5));
+            Assert.StartsWith("System.InvalidCastException", cast.Message);
+
+            Assert.Equal("dueno", client.AS_GetParams("Pedidos", ref ownerData));
+            Assert.Equal(new object[] { 3 }, client.AS_RowRequest("Pedidos", new object[] { 3 }, 2, ref ownerData));
+            client.AS_Execute("Pedidos", "borrar", ref parameters, ref ownerData);
+            Assert.True(ServerFixture.Received("AS_Execute \"Pedidos\" \"borrar\" \"p1\" \"dueno\""));
+        }
+
+        [Fact]
+        public void ProgramCallsComeBackWithWhatTheServerMade()
+        {
+            KBiNopla client = server.Connect("ana");
+            object dataOut;
+            string error;
+
+            Assert.Equal(1, client.Generic(DBNull.Value, out dataOut));
+            Assert.Equal(new object[] { "" }, dataOut);
+
+            Assert.InRange(client.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
+
+            client.ActualizarSalidas("P01");
+            Assert.True(ServerFixture.Received("ActualizarSalidas \"P01\""));
+
+            client.BuscarPathProgramaArreglo(new object[] { "nomina" }, "par", "A", "ana", out dataOut);
+            Assert.Equal(new object[] { "nomina", "par", "A", "ana" }, dataOut);
+
+            Assert.Equal(3, client.GenerarRMT(new object[] { 1, 2, 3 }));
+
+            client.AsignaEmpresa(new object[] { "E7" });
+            Assert.True(ServerFixture.Received("AsignaEmpresa \"E7\""));
+
+            Assert.Equal(2, client.EjecutarSQL(new object[] { "consulta", 4 }, out dataOut, out error));
+            Assert.Equal(new object[] { "consulta", 4 }, dataOut);
+            Assert.Equal("", error);
+
+            Assert.Equal(1, client.ManageTransaction(new object[] { "commit" }, out dataOut, out error));
+            Assert.Equal(new object[] { "commit" }, dataOut);
+        }
+
+        [Fact]
+        public void DisposeClosesTheChannel()
+        {
+            KBiNopla client = server.Connect("ana");
+            object dataOut;
+
+            client.Dispose();
+
+            // Mono reports the closed channel as ObjectDisposedException, which Generic wraps.
+            COMException closed = Assert.Throws<COMException>(() => client.Generic(new object[] { 1 }, out dataOut));
+            Assert.StartsWith("System.ObjectDisposedException", closed.Message);
         }
     }
 }
