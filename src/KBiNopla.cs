@@ -43,8 +43,8 @@ namespace KBiNoplaBD
 
         #region Midas
         /// <summary>
-        /// A communication failure or timeout rebuilds the channel, logs in again and retries once;
-        /// an error in the retry is not caught here and reaches the caller as it is.
+        /// A communication failure rebuilds the channel, logs in again and retries once; an error in
+        /// the retry is not caught here and reaches the caller as it is. A timeout is not retried.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -76,16 +76,10 @@ namespace KBiNoplaBD
                 }
                 return result;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ei)
             {
-                InicializaServer();
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result == null)
-                {
-                    return DBNull.Value;
-                }
-                return result;
+                // The server may already have applied the delta, so it is not sent again.
+                throw new COMException(ei.GetType().FullName + Message);
             }
             catch (Exception Ex)
             {
@@ -532,14 +526,10 @@ namespace KBiNoplaBD
                 pDataOUT = pDataout;
                 return a;
             }
-            catch (TimeoutException)
+            catch (TimeoutException Exc1)
             {
-                InicializaServer();
-                object[] pDatain = (Object[])pDataIN;
-                object[] pDataout;
-                int a = com.EjecutarSQL(pDatain, out pDataout, out pStError);
-                pDataOUT = pDataout;
-                return a;
+                // The server may already have run the statement, so it is not sent again.
+                throw new COMException(Exc1.GetType().FullName + "  " + Message);
             }
             catch (Exception Ex)
             {
@@ -602,7 +592,11 @@ namespace KBiNoplaBD
             this.g_valueA = valueA;
             this.g_valueB = valueB;
 
-            // A new channel is created on every call; the one it replaces is not closed here.
+            // A new channel is created on every call; the one it replaces is aborted first.
+            if (com != null)
+            {
+                ((IClientChannel)(object)com).Abort();
+            }
             com = new ServiceWrapper<IKBiNoplaWCF>(valueA, valueB).Channel;
         }
 

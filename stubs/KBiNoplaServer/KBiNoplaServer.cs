@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
+using System.Threading;
 using KactusDiscovery;
 using KBiNoplaBD.ServiceReference;
 
@@ -24,6 +25,12 @@ namespace KBiNoplaServer
         /// Every call received, as its name followed by its arguments, in the order they came.
         /// </summary>
         public static readonly List<string> Received = new List<string>();
+
+        /// <summary>
+        /// How long each call waits after it is recorded before it is carried out and answered,
+        /// as a slow server would; 0 unless a test sets it.
+        /// </summary>
+        public static int DelayMilliseconds;
 
         private string user;
 
@@ -57,6 +64,7 @@ namespace KBiNoplaServer
             {
                 Received.Add(line);
             }
+            Thread.Sleep(DelayMilliseconds);
             if (user == null && name != "ProgramLogin")
             {
                 throw new FaultException("Debe iniciar sesion con ProgramLogin antes de llamar a " + name);

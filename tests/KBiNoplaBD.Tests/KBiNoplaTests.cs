@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using KBiNoplaServer;
 using Xunit;
 
 namespace KBiNoplaBD.Tests
@@ -106,6 +107,33 @@ namespace KBiNoplaBD.Tests
 
             Assert.Equal(1, client.ManageTransaction(new object[] { "commit" }, out dataOut, out error));
             Assert.Equal(new object[] { "commit" }, dataOut);
+        }
+
+        [Fact]
+        public void ChangesThatTimeOutAreNotSentAgain()
+        {
+            KBiNopla updates = server.Connect("ana");
+            KBiNopla sql = server.Connect("ana");
+            ServerFixture.SetOperationTimeout(updates, TimeSpan.FromMilliseconds(300));
+            ServerFixture.SetOperationTimeout(sql, TimeSpan.FromMilliseconds(300));
+            int errorCount;
+            object ownerData = "";
+            object dataOut;
+            string error;
+
+            // The server carries each call out after the client has stopped waiting for it.
+            KBiNoplaService.DelayMilliseconds = 1000;
+            try
+            {
+                COMException applied = Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("Lentos", "fila", 0, out errorCount, ref ownerData));
+                Assert.StartsWith("System.TimeoutException", applied.Message);
+                COMException executed = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "actualizar" }, out dataOut, out error));
+                Assert.StartsWith("System.TimeoutException", executed.Message);
+            }
+            finally
+            {
+                KBiNoplaService.DelayMilliseconds = 0;
+            }
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
 using KBiNoplaBD;
 using KBiNoplaServer;
@@ -62,6 +63,15 @@ namespace KBiNoplaBD.Tests
             {
                 return KBiNoplaService.Received.Contains(line);
             }
+        }
+
+        /// <summary>
+        /// Shortens how long the client's channel, which KBiNopla keeps private, waits for an answer.
+        /// </summary>
+        public static void SetOperationTimeout(KBiNopla client, TimeSpan timeout)
+        {
+            object channel = typeof(KBiNopla).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            ((IContextChannel)channel).OperationTimeout = timeout;
         }
 
         public void Dispose()
