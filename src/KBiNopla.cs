@@ -162,8 +162,7 @@ namespace KBiNoplaBD
                     // array.
                     tmp = new object[] { "" };
                 }
-                object result = com.AS_DataRequest(ProviderName, tmp);
-                return result;
+                return com.AS_DataRequest(ProviderName, tmp);
             }
             catch (FaultException ei)
             {
@@ -174,8 +173,7 @@ namespace KBiNoplaBD
                 // Only a communication failure is retried here; a timeout returns the idle message
                 // without reconnecting.
                 InicializaServer();
-                object result = com.AS_DataRequest(ProviderName, tmp);
-                return result;
+                return com.AS_DataRequest(ProviderName, tmp);
             }
             catch (TimeoutException ei)
             {
@@ -455,8 +453,7 @@ namespace KBiNoplaBD
             try
             {
                 object[] pData = (Object[])pDataIN;
-                int a = com.GenerarRMT(pData);
-                return a;
+                return com.GenerarRMT(pData);
             }
             catch (FaultException ei)
             {
@@ -595,7 +592,7 @@ namespace KBiNoplaBD
             // A new channel is created on every call; the one it replaces is aborted first.
             if (com != null)
             {
-                ((IClientChannel)(object)com).Abort();
+                ((IClientChannel)com).Abort();
             }
             com = new ServiceWrapper<IKBiNoplaWCF>(valueA, valueB).Channel;
         }
@@ -612,13 +609,13 @@ namespace KBiNoplaBD
         {
             if (com != null)
             {
-                if (((IClientChannel)(object)com).State == CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
-                    ((IClientChannel)(object)com).Abort();
+                    ((IClientChannel)com).Abort();
                 }
                 else
                 {
-                    ((System.ServiceModel.ICommunicationObject)(IClientChannel)(object)com).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
