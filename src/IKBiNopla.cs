@@ -11,7 +11,7 @@ namespace KBiNoplaBD
     [ComVisible(true), Guid("B3014548-2BF3-491E-94C7-5FCAB82CEA6A")]
     public interface IKBiNopla
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

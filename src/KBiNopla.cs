@@ -33,8 +33,8 @@ namespace KBiNoplaBD
         /// <summary>
         /// Endpoint values from the last Set_Appserver call, reused when the channel is rebuilt.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         /// <summary>
         /// Shown in place of the raw fault text when a communication or timeout failure is not
         /// retried; it tells the user the idle time was exceeded and to log in again.
@@ -574,7 +574,7 @@ namespace KBiNoplaBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
 
             // If this login hits a communication failure, ProgramLogin returns 0 and no exception
             // is thrown, so the caller goes on to its retry with the new channel.
@@ -584,17 +584,17 @@ namespace KBiNoplaBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_host = host;
+            this.g_port = port;
 
             // A new channel is created on every call; the one it replaces is aborted first.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IKBiNoplaWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKBiNoplaWCF>(host, port).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)
